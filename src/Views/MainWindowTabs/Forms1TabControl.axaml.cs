@@ -1,6 +1,6 @@
 using Avalonia.Controls;
+using Avalonia.Input;
 using Avalonia.Interactivity;
-using Client_App.Models.Report;
 using Client_App.ViewModels.MainWindowTabs;
 
 namespace Client_App.Views.MainWindowTabs;
@@ -18,6 +18,14 @@ public partial class Forms1TabControl : UserControl
     #endregion
 
     #region ForPanelRight
+
+    private void ReportGrid_DoubleTapped(object? sender, TappedEventArgs e)
+    {
+        if (DataContext is BaseTabControlVM viewModel)
+        {
+            viewModel.OpenReport.Execute(null);
+        }
+    }
     private void ImportRaodb_Click(object sender, RoutedEventArgs e)
     {
         if (this.DataContext is Forms1TabControlVM viewModel)

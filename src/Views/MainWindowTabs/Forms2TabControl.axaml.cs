@@ -1,4 +1,5 @@
 using Avalonia.Controls;
+using Avalonia.Input;
 using Avalonia.Interactivity;
 using Avalonia.Markup.Xaml;
 using Client_App.ViewModels.MainWindowTabs;
@@ -9,7 +10,7 @@ namespace Client_App.Views.MainWindowTabs;
 /// <summary>
 /// The code-behind only forwards button clicks to commands on the main window view model.
 /// </summary>
-public class Forms2TabControl : UserControl
+public partial class Forms2TabControl : UserControl
 {
     public Forms2TabControl()
     {
@@ -19,6 +20,14 @@ public class Forms2TabControl : UserControl
     private void InitializeComponent()
     {
         AvaloniaXamlLoader.Load(this);
+    }
+
+    private void ReportGrid_DoubleTapped(object? sender, TappedEventArgs e)
+    {
+        if (DataContext is BaseTabControlVM viewModel)
+        {
+            viewModel.OpenReport.Execute(null);
+        }
     }
 
     // Импорт РАО

@@ -6,7 +6,7 @@ namespace Client_App.Views.MainWindowTabs;
 /// <summary>
 /// Code-behind only; all columns and headers are declared in the paired XAML.
 /// </summary>
-public class Forms4TabControl : UserControl
+public partial class Forms4TabControl : UserControl
 {
     public Forms4TabControl()
     {

@@ -385,6 +385,52 @@ namespace Client_App.Views.Forms.Forms1
 
         private bool _isCloseConfirmed;
 
+        /// <summary>
+        /// Сохранение формы при закрытии окна.
+        /// </summary>
+        private async void OnStandardClosing(object? sender, System.ComponentModel.CancelEventArgs args)
+        {
+            if (_isCloseConfirmed) return;
+            args.Cancel = true;
+
+            var vm = (Form_17VM)DataContext;
+            if (vm.Report.Rows.GetEnumerable().Any(x => x.State != EntityState.Unchanged))
+            {
+                MessageBoxCustomParams messageBoxCustomParams = new()
+                {
+                    ButtonDefinitions = new[]
+                    {
+                        new ButtonDefinition { Name = "Да" },
+                        new ButtonDefinition { Name = "Нет" },
+                        new ButtonDefinition { Name = "Отмена" },
+                    },
+                    ContentTitle = "Сохранение изменений",
+                    ContentHeader = "Уведомление",
+                    ContentMessage = $"Сохранить форму {vm.FormType}?",
+                    MinWidth = 400,
+                    WindowStartupLocation = WindowStartupLocation.CenterOwner
+                };
+                var result = await MessageBoxManager.GetMessageBoxCustomWindow(messageBoxCustomParams).ShowDialog(this);
+                if (result == "Да")
+                {
+                    await CheckPeriod(vm);
+                    await RemoveEmptyForms(vm);
+                    await vm.SaveReport();
+                    if (vm.IsDocumentOpenedFromReportWindow)
+                    {
+                        vm.ReportWindow.Reports.Collection.GetById(vm.Report.GetId)?.MarkedAllDataAsUnchanged();
+                    }
+                }
+                else if (result != "Нет")
+                {
+                    return;
+                }
+            }
+
+            _isCloseConfirmed = true;
+            Close();
+        }
+
         #endregion
     }
 }

@@ -4,7 +4,6 @@ using Avalonia.Interactivity;
 using Avalonia.Markup.Xaml;
 using Client_App.ViewModels;
 using Client_App.ViewModels.Forms.Forms1;
-using Client_App.ViewModels.NamesRus.Forms;
 using Microsoft.EntityFrameworkCore;
 using System;
 using System.Collections.Generic;
@@ -12,12 +11,10 @@ using System.Linq;
 using System.Threading.Tasks;
 using Client_App.Commands.AsyncCommands;
 using MessageBox.Avalonia.Enums;
-using Client_App.Commands.AsyncCommands.Forms.Form1;
 using System.Collections.ObjectModel;
 using Models.Forms.Form1;
 using Models.Forms;
 using Avalonia.Threading;
-using Client_App.Resources;
 using Models.DBRealization;
 using MessageBox.Avalonia.Base;
 using MessageBox.Avalonia.DTO;
@@ -365,5 +362,55 @@ namespace Client_App.Views.Forms.Forms1
                 }
             }
         }
+
+        #region closing events
+
+        /// <summary>
+        /// Сохранение формы при закрытии окна.
+        /// </summary>
+        private async void OnStandardClosing(object? sender, System.ComponentModel.CancelEventArgs args)
+        {
+            if (_isCloseConfirmed) return;
+            args.Cancel = true;
+
+            var vm = (Form_18VM)DataContext;
+            if (vm.Report.Rows.GetEnumerable().Any(x => x.State != EntityState.Unchanged))
+            {
+                MessageBoxCustomParams messageBoxCustomParams = new()
+                {
+                    ButtonDefinitions = new[]
+                    {
+                        new MessageBox.Avalonia.Models.ButtonDefinition { Name = "Да" },
+                        new MessageBox.Avalonia.Models.ButtonDefinition { Name = "Нет" },
+                        new MessageBox.Avalonia.Models.ButtonDefinition { Name = "Отмена" },
+                    },
+                    ContentTitle = "Сохранение изменений",
+                    ContentHeader = "Уведомление",
+                    ContentMessage = $"Сохранить форму {vm.FormType}?",
+                    MinWidth = 400,
+                    WindowStartupLocation = WindowStartupLocation.CenterOwner
+                };
+                var result = await MessageBoxManager.GetMessageBoxCustomWindow(messageBoxCustomParams).ShowDialog(this);
+                if (result == "Да")
+                {
+                    await CheckPeriod(vm);
+                    await RemoveEmptyForms(vm);
+                    await vm.SaveReport();
+                    if (vm.IsDocumentOpenedFromReportWindow)
+                    {
+                        vm.ReportWindow.Reports.Collection.GetById(vm.Report.GetId)?.MarkedAllDataAsUnchanged();
+                    }
+                }
+                else if (result != "Нет")
+                {
+                    return;
+                }
+            }
+
+            _isCloseConfirmed = true;
+            Close();
+        }
+
+        #endregion
     }
 }

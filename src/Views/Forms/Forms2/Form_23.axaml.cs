@@ -21,14 +21,13 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using Models;
-using static Models.DTO.ReportParameters;
 using System;
 using System.Linq;
 using Avalonia.Controls.ApplicationLifetimes;
 
 namespace Client_App.Views.Forms.Forms2
 {
-    public class Form_23 : BaseWindow<Form_23VM>
+    public partial class Form_23 : BaseWindow<Form_23VM>
     {
         private readonly Form_23VM _vm;
         private bool _isCloseConfirmed = false;

@@ -7,8 +7,6 @@ using Avalonia.Threading;
 using Client_App.Commands;
 using Client_App.Commands.AsyncCommands;
 using Client_App.ViewModels.Forms.Forms5;
-using Client_App.ViewModels.Spravochniki;
-using Client_App.Views.Spravochniki;
 using Microsoft.EntityFrameworkCore;
 using MessageBox.Avalonia.DTO;
 using MessageBox.Avalonia.Enums;
@@ -336,4 +334,54 @@ public partial class Form_57 : BaseWindow<Form_57VM>
                 }
             }
                 #endregion
+    
+    #region Закрытие окна
+
+    /// <summary>
+    /// Сохранение формы при закрытии окна.
+    /// </summary>
+    private async void OnStandardClosing(object? sender, System.ComponentModel.CancelEventArgs args)
+    {
+        if (_isCloseConfirmed) return;
+        args.Cancel = true;
+
+        var vm = (Form_57VM)DataContext;
+        if (vm.Report.Rows.GetEnumerable().Any(x => x.State != EntityState.Unchanged))
+        {
+            MessageBoxCustomParams messageBoxCustomParams = new()
+            {
+                ButtonDefinitions = new[]
+                {
+                    new ButtonDefinition { Name = "Да" },
+                    new ButtonDefinition { Name = "Нет" },
+                    new ButtonDefinition { Name = "Отмена" },
+                },
+                ContentTitle = "Сохранение изменений",
+                ContentHeader = "Уведомление",
+                ContentMessage = $"Сохранить форму {vm.FormType}?",
+                MinWidth = 400,
+                WindowStartupLocation = WindowStartupLocation.CenterOwner
+            };
+            var result = await MessageBoxManager.GetMessageBoxCustomWindow(messageBoxCustomParams).ShowDialog(this);
+            if (result == "Да")
+            {
+                await CheckPeriod(vm);
+                await RemoveEmptyForms(vm);
+                await vm.SaveReport();
+                if (vm.IsDocumentOpenedFromReportWindow)
+                {
+                    vm.ReportWindow.Reports.Collection.GetById(vm.Report.GetId)?.MarkedAllDataAsUnchanged();
+                }
+            }
+            else if (result != "Нет")
+            {
+                return;
+            }
+        }
+
+        _isCloseConfirmed = true;
+        Close();
     }
+
+    #endregion
+}

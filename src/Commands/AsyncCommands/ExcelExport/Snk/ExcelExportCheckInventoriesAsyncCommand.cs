@@ -8,6 +8,8 @@ namespace Client_App.Commands.AsyncCommands.ExcelExport.Snk
 {
     public class ExcelExportCheckInventoriesAsyncCommand : ExcelExportSnkBaseAsyncCommand
     {
+        public override Task AsyncExecute(object? parameter) => Task.CompletedTask;
+
         async Task<List<ShortFormDTO>> GetShortsAsync()
         {
 

@@ -1,9 +1,7 @@
 using Avalonia.Controls;
 using Client_App.ViewModels;
-using Client_App.ViewModels.ExcelExport.Snk;
 using Microsoft.EntityFrameworkCore;
 using Models.Collections.BuhgalterSnk;
-using Models.Collections.Reps;
 using Models.DBRealization;
 using Models.DTO;
 using Models.Forms.Buhgalter.BuhSnkForms.NewBuhSnkForm;

@@ -1,0 +1,44 @@
+using Microsoft.EntityFrameworkCore;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.ComponentModel.DataAnnotations.Schema;
+using System.Runtime.CompilerServices;
+
+namespace Models;
+
+/// <summary>
+/// Сущность с обёртками полей для привязки и состоянием изменений.
+/// </summary>
+public abstract class BindableEntity : INotifyPropertyChanged
+{
+    private readonly Dictionary<string, object> _wrappers = new();
+
+    /// <summary>
+    /// Added for a new entity; Unchanged once loaded or saved; Modified after an edit.
+    /// </summary>
+    [NotMapped]
+    public EntityState State { get; set; } = EntityState.Added;
+
+    public event PropertyChangedEventHandler? PropertyChanged;
+
+    protected BindableValue<T> Bind<T>(Func<T> get, Action<T> set, [CallerMemberName] string name = "")
+    {
+        if (!_wrappers.TryGetValue(name, out var wrapper))
+        {
+            wrapper = _wrappers[name] = new BindableValue<T>(get, value =>
+            {
+                set(value);
+                if (State == EntityState.Unchanged) State = EntityState.Modified;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+            });
+        }
+        return (BindableValue<T>)wrapper;
+    }
+
+    /// <summary>
+    /// Обёртка текстового поля, пустой ввод сохраняется как null.
+    /// </summary>
+    protected BindableValue<string?> BindText(Func<string?> get, Action<string?> set, [CallerMemberName] string name = "") =>
+        Bind(get, x => set(string.IsNullOrEmpty(x) ? null : x), name);
+}

@@ -1,0 +1,36 @@
+using Models.Collections;
+using Models.Interfaces;
+using System.ComponentModel.DataAnnotations.Schema;
+using System.Linq;
+using System.Reflection;
+
+namespace Models.Forms;
+
+/// <summary>
+/// Строка формы отчёта.
+/// </summary>
+public abstract class Form : BindableEntity, INumberInOrder
+{
+    public int Id { get; set; }
+
+    public int ReportId { get; set; }
+
+    public Report? Report { get; set; }
+
+    public int NumberInOrder_DB { get; set; }
+
+    [NotMapped]
+    public BindableValue<int> NumberInOrder => Bind(() => NumberInOrder_DB, x => NumberInOrder_DB = x);
+
+    [NotMapped]
+    public long Order => NumberInOrder_DB;
+
+    /// <summary>
+    /// The text wrappers of the row's columns after № п/п, in the order of the grid's columns.
+    /// </summary>
+    [NotMapped]
+    public BindableValue<string?>[] Columns => GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)
+        .Where(x => x.PropertyType == typeof(BindableValue<string?>))
+        .Select(x => (BindableValue<string?>)x.GetValue(this)!)
+        .ToArray();
+}

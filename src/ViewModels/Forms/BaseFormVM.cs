@@ -1,0 +1,112 @@
+using Models.Collections;
+using Models.DBRealization;
+using Models.Forms;
+using ReactiveUI;
+using System.Collections.ObjectModel;
+using System.Threading.Tasks;
+using System.Windows.Input;
+
+namespace Client_App.ViewModels.Forms;
+
+/// <summary>
+/// Основа view model окон форм.
+/// </summary>
+public abstract class BaseFormVM : ReactiveObject
+{
+    public abstract string FormType { get; }
+
+    #region Report
+
+    private Report _report = new();
+    public Report Report
+    {
+        get => _report;
+        set => this.RaiseAndSetIfChanged(ref _report, value);
+    }
+
+    public Reports Reports { get; set; } = new();
+
+    #endregion
+
+    #region Grid
+
+    public ObservableCollection<Form> SelectedForms { get; set; } = new();
+
+    private Form? _selectedForm;
+    public Form? SelectedForm
+    {
+        get => _selectedForm;
+        set => this.RaiseAndSetIfChanged(ref _selectedForm, value);
+    }
+
+    /// <summary>
+    /// True while a cell of the grid is being edited.
+    /// </summary>
+    public bool DataGridIsEditing { get; set; }
+
+    #endregion
+
+    #region Patterns
+
+    public string OperationCodePattern => @"^.*$";
+
+    public string DocumentVidPattern => @"^.*$";
+
+    public string RefineOrSortRAOCodePattern => @"^.*$";
+
+    #endregion
+
+    #region Commands
+
+    public ICommand SelectAll { get; protected set; } = null!;
+    public ICommand AddRow { get; protected set; } = null!;
+    public ICommand AddRows { get; protected set; } = null!;
+    public ICommand AddRowsIn { get; protected set; } = null!;
+    public ICommand DeleteRows { get; protected set; } = null!;
+    public ICommand SetNumberOrder { get; protected set; } = null!;
+    public ICommand DeleteDataInRows { get; protected set; } = null!;
+    public ICommand CopyRows { get; protected set; } = null!;
+    public ICommand PasteRows { get; protected set; } = null!;
+
+    #endregion
+
+    public SelectReportPopupVM SelectReportPopupVM { get; set; } = null!;
+
+    /// <summary>
+    /// View model главного окна, открывшего форму.
+    /// </summary>
+    public MainWindowVM? ReportWindow { get; set; }
+
+    public bool IsDocumentOpenedFromReportWindow => ReportWindow != null;
+
+    protected BaseFormVM() { }
+
+    protected BaseFormVM(Report report)
+    {
+        Report = report;
+        Reports = report.Reports ?? new();
+        InitializeUserControls();
+        SelectReportPopupVM = new(this);
+    }
+
+    /// <summary>
+    /// Создание команд окна.
+    /// </summary>
+    public void InitializeUserControls()
+    {
+    }
+
+    /// <summary>
+    /// Сохранение отчёта: новый отчёт добавляется к организации, затем изменения пишутся в базу.
+    /// </summary>
+    public async Task SaveReport()
+    {
+        if (!Reports.Report_Collection.Contains(Report))
+        {
+            Reports.Report_Collection.Add(Report);
+            ReportWindow?.RefreshTabs();
+        }
+        await StaticConfiguration.DBModel.SaveChangesAsync();
+        Report.MarkedAllDataAsUnchanged();
+    }
+}
