@@ -7,5 +7,5 @@ namespace MessageBox.Avalonia.Base;
 public interface IMsBoxWindow<T>
 {
     /// <summary>Shows the dialog modally over the owner; completes with the button pressed.</summary>
-    Task<T> ShowDialog(Window owner);
+    Task<T> ShowDialog(Window? owner);
 }

@@ -41,9 +41,20 @@ public class MsBoxWindow<T> : Window, IMsBoxWindow<T>
         };
     }
 
-    public new async Task<T> ShowDialog(Window owner)
+    /// <summary>
+    /// Modal over the owner; without an owner, a plain window awaited until it closes.
+    /// </summary>
+    public new async Task<T> ShowDialog(Window? owner)
     {
-        await ShowDialog<object?>(owner);
+        if (owner is not null)
+        {
+            await ShowDialog<object?>(owner);
+            return _result;
+        }
+        var closed = new TaskCompletionSource();
+        Closed += (_, _) => closed.TrySetResult();
+        Show();
+        await closed.Task;
         return _result;
     }
 }
