@@ -77,4 +77,37 @@ public class StartTests
         Assert.Equal("31.03.2025", formVM.Report.StartPeriod.Value);
         Assert.Same(vm.Forms1Tab.SelectedReport!.Reports, formVM.Reports);
     }
+
+    [AvaloniaFact]
+    public void Wrapper_BoundControlShowsNumberChangedBehindIt()
+    {
+        var row = new Form17 { NumberInOrder_DB = 3 };
+        var text = new TextBlock { DataContext = row, [!TextBlock.TextProperty] = new Avalonia.Data.Binding("NumberInOrder.Value") };
+        new Window { Content = text }.Show();
+        Assert.Equal("3", text.Text);
+
+        row.NumberInOrder_DB = 2;
+        row.NumberInOrder.OnPropertyChanged("RemoveEmptyForms");
+        Dispatcher.UIThread.RunJobs();
+
+        Assert.Equal("2", text.Text);
+    }
+
+    [AvaloniaFact]
+    public async System.Threading.Tasks.Task Rows_ToListOfType_Remove_SortByNumber()
+    {
+        var first = new Form17 { NumberInOrder_DB = 1 };
+        var report = TestEnv.NewReport("1.7", null, null, new Form17 { NumberInOrder_DB = 3 }, first, new Form17 { NumberInOrder_DB = 2 });
+
+        Assert.Equal(3, report["1.7"].ToList<Form17>().Count);
+        Assert.Empty(report["1.7"].ToList<Form18>());
+        Assert.Empty(report["1.8"].ToList());
+
+        await report.SortAsync();
+        Assert.Equal([1L, 2, 3], report.Rows.GetEnumerable().Select(x => x.Order));
+
+        report.Rows.Remove(first);
+        Assert.Equal([2L, 3], report.Rows.GetEnumerable().Select(x => x.Order));
+    }
+
 }

@@ -53,13 +53,14 @@ public static class TestEnv
     }
 
     /// <summary>
-    /// An organization with its master report and the given reports, saved to the program's database.
+    /// An organization with its master report and the given reports, saved to the program's database
+    /// through a context of its own, so the program loads them as stored.
     /// </summary>
     public static Reports AddOrganization(string master, string regNo, string okpo, params Report[] reports)
     {
         var reps = new Reports { Master_DB = new Report { FormNum_DB = master, RegNoRep_DB = regNo, OkpoRep_DB = okpo } };
         foreach (var report in reports) reps.Report_Collection.Add(report);
-        var db = StaticConfiguration.DBModel;
+        using var db = new DBModel(StaticConfiguration.DBPath);
         db.ReportsCollection.Add(reps);
         db.SaveChanges();
         return reps;

@@ -1,0 +1,99 @@
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.Threading;
+using Client_App.ViewModels;
+using Client_App.ViewModels.Forms.Forms1;
+using Client_App.Views;
+using Client_App.Views.Forms.Forms1;
+using Microsoft.EntityFrameworkCore;
+using Models.Collections;
+using Models.DBRealization;
+using Models.Forms.Form1;
+using System.Linq;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace Client_App.Tests;
+
+public class ClosingTests
+{
+    /// <summary>
+    /// The organization has a 1.7 report 01.01–31.03.2025; the opened one has the given period and two rows.
+    /// </summary>
+    private static (MainWindowVM, Form_17, Form_17VM) OpenReport(string start, string end)
+    {
+        var path = TestEnv.NewDb();
+        TestEnv.AddOrganization("1.0", "11111", "12345678",
+            TestEnv.NewReport("1.7", "01.01.2025", "31.03.2025"),
+            TestEnv.NewReport("1.7", start, end,
+                new Form17 { NumberInOrder_DB = 1, OperationCode_DB = "10" },
+                new Form17 { NumberInOrder_DB = 2, OperationCode_DB = "11" }));
+        var mainVM = new MainWindowVM();
+        new MainWindow { DataContext = mainVM }.Show();
+        mainVM.Forms1Tab.SelectedReport = mainVM.Forms1Tab.ReportList.Last();
+        mainVM.Forms1Tab.OpenReport.Execute(null);
+        var window = TestEnv.LastOpened<Form_17>();
+        return (mainVM, window, (Form_17VM)window.DataContext!);
+    }
+
+    private static Report SavedReport(int id) =>
+        new DBModel(StaticConfiguration.DBPath).ReportCollection.Include(x => x.Rows).Single(x => x.Id == id);
+
+    private static async Task WaitClosed(Window window) => await TestEnv.WaitFor(() => window.IsVisible ? null : window);
+
+    [AvaloniaFact]
+    public async Task Yes_WarnsOverlap_RemovesEmptyRow_SavesRenumbered()
+    {
+        var (mainVM, window, vm) = OpenReport("01.03.2025", "30.06.2025");
+        vm.Report.Rows.Insert(1, new Form17 { NumberInOrder_DB = 2 });
+        vm.Report.Rows[2].NumberInOrder.Value = 3;
+        vm.Report.Rows[2].Columns[0].Value = "12";
+
+        window.Close();
+        await TestEnv.Answer("Да");
+        Assert.Contains("пересекающийся с введённым периодом 01.03.2025-30.06.2025", await TestEnv.ReadAndClose());
+        Assert.Contains("присутствуют пустые строчки", await TestEnv.ReadAndClose());
+        await WaitClosed(window);
+
+        var saved = SavedReport(vm.Report.Id);
+        Assert.Equal([(1, "10"), (2, "12")], saved.Rows.Cast<Form17>().OrderBy(x => x.NumberInOrder_DB).Select(x => (x.NumberInOrder_DB, x.OperationCode_DB)));
+        Assert.All(mainVM.Reports.Collection.GetById(vm.Report.Id)!.Rows, x => Assert.Equal(EntityState.Unchanged, x.State));
+    }
+
+    [AvaloniaFact]
+    public async Task TouchingPeriod_SavesWithoutOverlapNotice()
+    {
+        var (_, window, vm) = OpenReport("31.03.2025", "30.06.2025");
+        vm.Report.Rows[0].Columns[0].Value = "12";
+
+        window.Close();
+        await TestEnv.Answer("Да");
+        await WaitClosed(window);
+
+        Assert.Null(TestEnv.OpenDialog());
+        Assert.Equal("12", SavedReport(vm.Report.Id).Rows.Cast<Form17>().Single(x => x.NumberInOrder_DB == 1).OperationCode_DB);
+    }
+
+    [AvaloniaFact]
+    public async Task UnchangedCloses_CancelStays_NoClosesUnsaved()
+    {
+        var (mainVM, window, vm) = OpenReport("01.04.2025", "30.06.2025");
+        window.Close();
+        Dispatcher.UIThread.RunJobs();
+        Assert.False(window.IsVisible);
+        Assert.Null(TestEnv.OpenDialog());
+
+        mainVM.Forms1Tab.OpenReport.Execute(null);
+        window = TestEnv.LastOpened<Form_17>();
+        vm = (Form_17VM)window.DataContext!;
+        vm.Report.Rows[0].Columns[0].Value = "12";
+        window.Close();
+        await TestEnv.Answer("Отмена");
+        Assert.True(window.IsVisible);
+
+        window.Close();
+        await TestEnv.Answer("Нет");
+        await WaitClosed(window);
+        Assert.Equal("10", SavedReport(vm.Report.Id).Rows.Cast<Form17>().Single(x => x.NumberInOrder_DB == 1).OperationCode_DB);
+    }
+}
