@@ -20,5 +20,5 @@ public class TableProductType
 {
     public int Id { get; set; }
     public string Name { get; set; } = "";
-    public string? Gost { get; set; }
+    public string Gost { get; set; } = "";
 }

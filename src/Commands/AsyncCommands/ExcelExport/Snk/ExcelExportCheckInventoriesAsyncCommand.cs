@@ -1,14 +1,81 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
+using Client_App.ViewModels.ExcelExport.Snk;
+using Client_App.Views.ExcelExport.Snk;
+using ClosedXML.Excel;
 using Microsoft.EntityFrameworkCore;
+using Models.Collections;
+using Models.DBRealization;
+using Models.DTO;
 
 namespace Client_App.Commands.AsyncCommands.ExcelExport.Snk
 {
     public class ExcelExportCheckInventoriesAsyncCommand : ExcelExportSnkBaseAsyncCommand
     {
-        public override Task AsyncExecute(object? parameter) => Task.CompletedTask;
+        #region AsyncExecute
+
+        /// <summary>
+        /// Диалог параметров, выбор файла и выгрузка для выбранного отчёта.
+        /// </summary>
+        public override async Task AsyncExecute(object? parameter)
+        {
+            if (parameter is not Report report) return;
+            var vm = new CheckInventoriesVM();
+            if (!await new CheckInventoriesWindow { DataContext = vm }.ShowDialog<bool>(OwnerWindow!)) return;
+            if (await ChooseSavePath($"Проверка инвентаризаций {report.FormNum_DB}") is not { } path) return;
+            await ExportAsync(report, vm.WriteoffId, vm.ShortageId, vm.SnkParams, path);
+        }
+
+        #endregion
+
+        #region ExportAsync
+
+        /// <summary>
+        /// Лист недостач (строки GetShortsAsync) и лист трудозатрат организации отчёта за его период.
+        /// Неизвестная недостача (или недостача без изделий этого списания) — сообщение, файл не пишется.
+        /// </summary>
+        public async Task ExportAsync(Report report, int writeoffId, int shortageId, SnkParamsDto snkParams, string path)
+        {
+            _arhiveContext = StaticConfiguration.DBModel;
+            _writeoffId = writeoffId;
+            _arhiveAggregationProductId = shortageId;
+            if (!await _arhiveContext.Shortages.AnyAsync(x => x.Id == shortageId
+                    && x.TableProducts.Any(tp => tp.TableProductSnks.Any(s => s.TableWriteoffSnkId == writeoffId))))
+            {
+                await ShowMessage("Проверка инвентаризаций", $"Недостача {shortageId} по списанию {writeoffId} не найдена.");
+                return;
+            }
+            var ru = CultureInfo.GetCultureInfo("ru-RU");
+            var costs = await GetAllCostsAsync(report.Reports!.Id, report.FormNum_DB!, snkParams,
+                DateOnly.Parse(report.StartPeriod_DB!, ru), DateOnly.Parse(report.EndPeriod_DB!, ru), _arhiveContext, new CancellationTokenSource());
+            using var workbook = new XLWorkbook();
+            Fill(workbook.AddWorksheet("Недостачи"),
+                ["Номер", "Код изделия", "Номер типа изделия", "Количество", "Тип изделия", "Гарантия до"],
+                (await GetShortsAsync()).Select(x => (x, line: ToOuter(x))).Select(t => new XLCellValue[]
+                    { t.line.Number, t.line.KodProduct.GostLocalCode, t.line.BusinessNumberProductType, t.x.Count, t.x.ProductType, t.x.WarrantyDate }));
+            Fill(workbook.AddWorksheet("Трудозатраты"),
+                ["Организация", "Подразделение", "Адрес подразделения", "Основная зарплата", "Проездные", "Командировки", "СИЗ", "Медицина", "Социальные выплаты"],
+                costs.Select(x => new XLCellValue[] { x.OrganizationId, x.DepartmentId, x.DepartmentAdresId, x.MainZarplataCost,
+                    x.TravelCardCost, x.TripCost, x.SizCost, x.MedicineCost, x.SocialBenefitCost }));
+            await SaveAndTell(workbook, path);
+        }
+
+        private static void Fill(IXLWorksheet sheet, XLCellValue[] header, IEnumerable<XLCellValue[]> rows)
+        {
+            var r = 1;
+            foreach (var row in rows.Prepend(header))
+            {
+                for (var c = 0; c < row.Length; c++) sheet.Cell(r, c + 1).Value = row[c];
+                r++;
+            }
+        }
+
+        #endregion
+
 
         async Task<List<ShortFormDTO>> GetShortsAsync()
         {
@@ -17,8 +84,9 @@ namespace Client_App.Commands.AsyncCommands.ExcelExport.Snk
 
             // The filtered ThenInclude loads only the TableProductSnks of the current write-off.
             // FirstAsync throws if no shortage has the given aggregation id.
-            var identifiedShorts = await _arhiveContext.Shortages.Include(x => x.TableProducts)
-                .ThenInclude(x => x.TableProductSnks.Where(tpsnk => tpsnk.TableWriteoffSnkId == _writeoffId))
+            var identifiedShorts = await _arhiveContext.Shortages.Include(x => x.TableProducts).ThenInclude(x => x.TableProductType)
+                .Include(x => x.TableProducts)
+                .ThenInclude(x => x.TableProductSnks.Where(tpsnk => tpsnk.TableWriteoffSnkId == _writeoffId)).ThenInclude(x => x.TableWriteoffSnk.TableProvider)
                 .AsNoTracking().FirstAsync(x => x.Id == _arhiveAggregationProductId);
 
             // The provider comes from the first product that has a row in this write-off, and it
@@ -35,7 +103,9 @@ namespace Client_App.Commands.AsyncCommands.ExcelExport.Snk
             // number of products in it.
             var shortsSerial = identifiedShorts.TableProducts.Select(tp => new ShortFormDTO()
             {
-                NoNumber = false,
+                NoNumber = string.IsNullOrEmpty(tp.SerialNumber),
+                Serials = string.IsNullOrEmpty(tp.SerialNumber) ? [] : [tp.SerialNumber],
+                Gost = tp.TableProductType!.Gost,
                 Provider = providerDTO,
                 TableProductsId = tp.Id,
                 Count = 1,
@@ -44,12 +114,13 @@ namespace Client_App.Commands.AsyncCommands.ExcelExport.Snk
             }).ToList();
 
             // Serial items are grouped by HelperString with the comparer below. The item with the
-            // highest TableProductsId represents each group and becomes the dictionary key.
+            // highest TableProductsId represents each group and becomes the dictionary key,
+            // carrying the group's count.
             Dictionary<ShortFormDTO, HashSet<string>> shortsSerialSerial = shortsSerial
                 .Where(x => x.IsSerial).GroupBy(x => x.HelperString, new CustomShortTableProductSerialsCount())
                 .Select(x => new { longForm = x.MaxBy(sf => sf.TableProductsId), count = x.Sum(sf => sf.Count) })
                 .DistinctBy(sf => sf.longForm.HelperString, new CustomShortTableProductSerialsCount())
-                .ToDictionary(key => key.longForm, entry => new HashSet<string>(entry.longForm.Serials));
+                .ToDictionary(key => key.longForm with { Count = key.count }, entry => new HashSet<string>(entry.longForm.Serials));
 
             // Serial items are grouped again by product type and provider, with Gost and the
             // provider's address fields.
@@ -57,7 +128,7 @@ namespace Client_App.Commands.AsyncCommands.ExcelExport.Snk
                 .Where(x => x.IsSerial).GroupBy(x => x.ProductTypeProvider, new CustomShortProductTypeProviderCount())
                 .Select(x => new { longForm = x.MaxBy(sf => sf.TableProductsId), count = x.Sum(sf => sf.Count) })
                 .DistinctBy(sf => sf.longForm.ProductTypeProvider, new CustomShortProductTypeProviderCount())
-                .ToDictionary(key => key.longForm, entry => new HashSet<string>(entry.longForm.Serials));
+                .ToDictionary(key => key.longForm with { Count = key.count }, entry => new HashSet<string>(entry.longForm.Serials));
 
             // Non-serial items are grouped by the same key as serial ones, so countable items of
             // one type and provider give one line.
@@ -65,7 +136,7 @@ namespace Client_App.Commands.AsyncCommands.ExcelExport.Snk
                 .Where(x => x.IsSerial == false).GroupBy(x => x.ProductTypeProvider, new CustomShortProductTypeProviderCount())
                 .Select(x => new { longForm = x.MaxBy(sf => sf.TableProductsId), count = x.Sum(sf => sf.Count) })
                 .DistinctBy(sf => sf.longForm.ProductTypeProvider, new CustomShortProductTypeProviderCount())
-                .ToDictionary(key => key.longForm, entry => new HashSet<string>(entry.longForm.Serials));
+                .ToDictionary(key => key.longForm with { Count = key.count }, entry => new HashSet<string>(entry.longForm.Serials));
 
 
             // Output order is serial groups, then type/provider groups of serial items, then

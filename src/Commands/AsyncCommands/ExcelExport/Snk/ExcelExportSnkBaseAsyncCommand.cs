@@ -1,5 +1,6 @@
 using Avalonia.Controls;
 using Client_App.ViewModels;
+using Client_App.ViewModels.ExcelExport.Snk;
 using Microsoft.EntityFrameworkCore;
 using Models.Collections.BuhgalterSnk;
 using Models.DBRealization;

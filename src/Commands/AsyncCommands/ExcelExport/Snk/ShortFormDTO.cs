@@ -19,14 +19,15 @@ public record ShortFormDTO
     public bool IsSerial => !NoNumber;
 
     /// <summary>
-    /// Ключ серийного изделия: тип, поставщик и серийные номера.
+    /// Ключ серийного изделия: тип, поставщик и серийные номера (в Key). Ключ ключа равен ему самому,
+    /// так как компараторы читают поля ключа и его собственный ключ.
     /// </summary>
-    public ShortFormDTO HelperString => new() { Key = $"{ProductType}|{Provider?.Inn}|{string.Join(",", Serials)}" };
+    public ShortFormDTO HelperString => new() { ProductType = ProductType, Provider = Provider, Key = Key ?? string.Join(",", Serials) };
 
     /// <summary>
-    /// Ключ типа изделия у поставщика.
+    /// Ключ типа изделия у поставщика: тип, поставщик, ГОСТ.
     /// </summary>
-    public ShortFormDTO ProductTypeProvider => new() { Key = $"{ProductType}|{Provider?.Inn}|{Gost}" };
+    public ShortFormDTO ProductTypeProvider => new() { ProductType = ProductType, Provider = Provider, Gost = Gost };
 
     public string? Key { get; init; }
 
