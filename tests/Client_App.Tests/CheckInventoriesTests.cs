@@ -69,7 +69,7 @@ public class CheckInventoriesTests
         window.Show();
         vm.Forms1Tab.SelectedReport = vm.Forms1Tab.ReportList[0];
         Dispatcher.UIThread.RunJobs();
-        var button = window.GetVisualDescendants().OfType<Button>().Single(x => x.Content as string == "Excel: проверка инвентаризаций");
+        var button = window.GetVisualDescendants().OfType<Button>().Single(x => x.Content is TextBlock { Text: "Excel: проверка инвентаризаций" });
         Assert.Same(vm.ExcelExportCheckInventories, button.Command);
 
         var sheets = await Export((Report)button.CommandParameter!, writeoff, shortage);
