@@ -1,4 +1,6 @@
+using Client_App.Commands.AsyncCommands.ExcelExport;
 using Client_App.Commands.AsyncCommands.ExcelExport.Snk;
+using Client_App.Commands.AsyncCommands.Import;
 using Client_App.ViewModels.MainWindowTabs;
 using Microsoft.EntityFrameworkCore;
 using Models.Collections;
@@ -27,10 +29,10 @@ public class MainWindowVM : ReactiveObject
 
     #region Commands
 
-    public ICommand ImportRaodb { get; } = null!;
-    public ICommand ImportExcel { get; } = null!;
-    public ICommand ExcelExportFormAnalysis { get; } = null!;
-    public ICommand ExcelExportFormPrint { get; } = null!;
+    public ICommand ImportRaodb { get; }
+    public ICommand ImportExcel { get; }
+    public ICommand ExcelExportFormAnalysis { get; }
+    public ICommand ExcelExportFormPrint { get; }
     public ICommand ExcelExportCheckInventories { get; }
 
     #endregion
@@ -41,6 +43,10 @@ public class MainWindowVM : ReactiveObject
         Forms2Tab = new(this, "2.0");
         Forms4Tab = new(this, "4.0");
         Forms5Tab = new(this, "5.0");
+        ImportRaodb = new ImportRaodbAsyncCommand(this);
+        ImportExcel = new ImportExcelAsyncCommand(this);
+        ExcelExportFormAnalysis = new ExcelExportFormAnalysisAsyncCommand();
+        ExcelExportFormPrint = new ExcelExportFormPrintAsyncCommand();
         ExcelExportCheckInventories = new ExcelExportCheckInventoriesAsyncCommand();
         LoadReports();
     }
