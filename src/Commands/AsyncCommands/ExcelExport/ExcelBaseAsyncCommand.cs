@@ -23,7 +23,8 @@ public abstract class ExcelBaseAsyncCommand : BaseAsyncCommand
             DefaultExtension = "xlsx",
             FileTypeChoices = [new FilePickerFileType("Excel") { Patterns = ["*.xlsx"] }]
         });
-        return file?.TryGetLocalPath();
+        var path = file?.TryGetLocalPath();
+        return path is null || path.EndsWith(".xlsx", StringComparison.OrdinalIgnoreCase) ? path : path + ".xlsx";
     }
 
     /// <summary>

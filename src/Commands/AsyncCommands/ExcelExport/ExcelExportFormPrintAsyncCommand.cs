@@ -16,6 +16,8 @@ namespace Client_App.Commands.AsyncCommands.ExcelExport;
 /// </summary>
 public class ExcelExportFormPrintAsyncCommand : ExcelBaseAsyncCommand
 {
+    #region Layout
+
     /// <summary>
     /// Строки над таблицей: подпись, поле титульного отчёта (true) или отчёта, свойство отчёта.
     /// </summary>
@@ -64,6 +66,8 @@ public class ExcelExportFormPrintAsyncCommand : ExcelBaseAsyncCommand
         foreach (var form in report.Rows.OrderBy(x => x.Order))
             WriteLine(sheet, ++row, lead.Append(form.NumberInOrder_DB).Concat(form.Columns.Select(x => x.Value)));
     }
+
+    #endregion
 
     public override async Task AsyncExecute(object? parameter)
     {

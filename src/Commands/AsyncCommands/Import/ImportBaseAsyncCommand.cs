@@ -66,6 +66,8 @@ public abstract class ImportBaseAsyncCommand(MainWindowVM mainWindowVM) : BaseAs
 
     protected abstract void ImportFile(string path, List<string> skipped);
 
+    #region Merge
+
     /// <summary>
     /// Организация с тем же титульным отчётом, рег. № и ОКПО, иначе новая с этим титульным отчётом.
     /// </summary>
@@ -92,4 +94,6 @@ public abstract class ImportBaseAsyncCommand(MainWindowVM mainWindowVM) : BaseAs
         organization.Report_Collection.Add(report);
         _reportsAdded++;
     }
+
+    #endregion
 }

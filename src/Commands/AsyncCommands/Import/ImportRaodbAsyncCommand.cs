@@ -21,7 +21,7 @@ public class ImportRaodbAsyncCommand(MainWindowVM mainWindowVM) : ImportBaseAsyn
     /// </summary>
     protected override void ImportFile(string path, List<string> skipped)
     {
-        using var source = new DBModel($"{path};Mode=ReadOnly");
+        using var source = new DBModel($"{path};Mode=ReadOnly;Pooling=False");
         var organizations = source.ReportsCollection.AsNoTracking().Include(x => x.Master_DB)
             .Include(x => x.Report_Collection).ThenInclude(x => x.Rows).ToList();
         foreach (var organization in organizations)
