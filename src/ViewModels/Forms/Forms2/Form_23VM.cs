@@ -1,3 +1,5 @@
+using Client_App.Commands.AsyncCommands.ExcelExport;
+using Client_App.Commands.AsyncCommands.Forms.Form2;
 using Models.Collections;
 using System.Windows.Input;
 
@@ -9,17 +11,17 @@ public class Form_23VM : BaseFormVM
 
     #region Commands
 
-    public ICommand CopyPasName { get; } = null!;
-    public ICommand OpenPas { get; } = null!;
-    public ICommand SourceTransmission { get; } = null!;
-    public ICommand ExcelExportSourceMovementHistory { get; } = null!;
-    public ICommand CategoryCalculationFromReport { get; } = null!;
+    public ICommand CopyPasName { get; private set; } = null!;
+    public ICommand OpenPas { get; private set; } = null!;
+    public ICommand SourceTransmission { get; private set; } = null!;
+    public ICommand ExcelExportSourceMovementHistory { get; private set; } = null!;
+    public ICommand CategoryCalculationFromReport { get; private set; } = null!;
 
     #endregion
 
-    public Form_23VM() : base() { }
+    public Form_23VM() : base() => InitializeForm23Commands();
 
-    public Form_23VM(Report report) : base(report) { }
+    public Form_23VM(Report report) : base(report) => InitializeForm23Commands();
 
     public Form_23VM(in Reports reps) : base()
     {
@@ -27,5 +29,18 @@ public class Form_23VM : BaseFormVM
         InitializeUserControls();
         Reports = reps;
         SelectReportPopupVM = new(this);
+        InitializeForm23Commands();
+    }
+
+    /// <summary>
+    /// Команды формы 2.3 (Ctrl+K, P, J, E, Y).
+    /// </summary>
+    private void InitializeForm23Commands()
+    {
+        CopyPasName = new CopyPasNameAsyncCommand(this);
+        OpenPas = new OpenPasAsyncCommand(this);
+        SourceTransmission = new SourceTransmissionAsyncCommand(this);
+        ExcelExportSourceMovementHistory = new ExcelExportSourceMovementHistoryAsyncCommand(this);
+        CategoryCalculationFromReport = new CategoryCalculationFromReportAsyncCommand(this);
     }
 }
