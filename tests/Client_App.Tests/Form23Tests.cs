@@ -7,6 +7,7 @@ using Avalonia.Input.Platform;
 using Avalonia.Media;
 using Avalonia.Threading;
 using Client_App.Commands.AsyncCommands.ExcelExport;
+using Client_App.ViewModels;
 using Client_App.ViewModels.Forms.Forms2;
 using Client_App.Views.Forms.Forms2;
 using ClosedXML.Excel;
@@ -33,10 +34,10 @@ public class Form23Tests
     static (Form_23, Form_23VM) Open(params Form23[] rows)
     {
         TestEnv.NewDb();
-        var reps = TestEnv.AddOrganization("2.0", "22222", "12345678",
-            TestEnv.NewReport("2.3", null, null, Row(1, "ПХ-1", "Хранилище")), TestEnv.NewReport("2.3", null, null, rows));
-        reps.Report_Collection[0].Year_DB = "2025";
-        reps.Report_Collection[1].Year_DB = "2024";
+        TestEnv.AddOrganization("2.0", "22222", "12345678",
+            new Report { FormNum_DB = "2.3", Year_DB = "2025", Rows = { Row(1, "ПХ-1", "Хранилище") } }, new Report { FormNum_DB = "2.3", Year_DB = "2024" });
+        var reps = new MainWindowVM().Reports.Collection.Single();
+        foreach (var row in rows) reps.Report_Collection[1].Rows.Add(row);
         StaticConfiguration.DBModel.SaveChanges();
         return Show(reps.Report_Collection[1]);
     }

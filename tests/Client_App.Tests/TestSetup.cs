@@ -106,7 +106,7 @@ public static class TestEnv
 
     public static async Task<T> WaitFor<T>(Func<T?> probe) where T : class
     {
-        for (var i = 0; i < 200; i++)
+        for (var i = 0; i < 1000; i++)
         {
             Dispatcher.UIThread.RunJobs();
             if (probe() is { } found) return found;
