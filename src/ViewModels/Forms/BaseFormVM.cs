@@ -1,3 +1,5 @@
+using Avalonia.Controls;
+using Client_App.Commands.AsyncCommands.Grid;
 using Models.Collections;
 using Models.DBRealization;
 using Models.Forms;
@@ -43,6 +45,11 @@ public abstract class BaseFormVM : ReactiveObject
     /// True while a cell of the grid is being edited.
     /// </summary>
     public bool DataGridIsEditing { get; set; }
+
+    /// <summary>
+    /// Окно формы с таблицей: владелец диалогов и буфер обмена команд таблицы.
+    /// </summary>
+    public Window? FormWindow { get; set; }
 
     #endregion
 
@@ -94,6 +101,15 @@ public abstract class BaseFormVM : ReactiveObject
     /// </summary>
     public void InitializeUserControls()
     {
+        SelectAll = new SelectAllAsyncCommand(this);
+        AddRow = new AddRowAsyncCommand(this);
+        AddRows = new AddRowsAsyncCommand(this);
+        AddRowsIn = new AddRowsInAsyncCommand(this);
+        DeleteRows = new DeleteRowsAsyncCommand(this);
+        SetNumberOrder = new SetNumberOrderAsyncCommand(this);
+        DeleteDataInRows = new DeleteDataInRowsAsyncCommand(this);
+        CopyRows = new CopyRowsAsyncCommand(this);
+        PasteRows = new PasteRowsAsyncCommand(this);
     }
 
     /// <summary>

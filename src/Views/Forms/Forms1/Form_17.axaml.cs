@@ -48,6 +48,13 @@ namespace Client_App.Views.Forms.Forms1
             AvaloniaXamlLoader.Load(this);
 
             WindowState = WindowState.Maximized;
+
+            // Графы 1–33 таблицы.
+            DataGrid dataGrid = this.FindControl<DataGrid>("dataGrid")!;
+            foreach (Border header in CreateHeaderTemplates())
+            {
+                dataGrid.Columns.Add(new DataGridTemplateColumn { Header = header });
+            }
         }
 
         /// <summary>
