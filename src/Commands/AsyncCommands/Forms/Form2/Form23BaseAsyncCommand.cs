@@ -1,6 +1,5 @@
 using Avalonia.Controls;
 using Client_App.ViewModels.Forms.Forms2;
-using Client_App.Views.Forms.Forms2;
 using Models.Collections;
 using Models.Forms;
 using Models.Forms.Form2;
@@ -18,22 +17,10 @@ public abstract class Form23BaseAsyncCommand(Form_23VM formVM) : BaseAsyncComman
 {
     protected Form_23VM VM => formVM;
 
-    #region Window
-
-    private static readonly List<Window> OpenedWindows = new();
-
-    static Form23BaseAsyncCommand()
-    {
-        Window.WindowOpenedEvent.AddClassHandler<Form_23>((window, _) => OpenedWindows.Add(window));
-        Window.WindowClosedEvent.AddClassHandler<Form_23>((window, _) => OpenedWindows.Remove(window));
-    }
-
     /// <summary>
     /// Окно формы этой view model, иначе активное окно программы.
     /// </summary>
-    protected Window? FormWindow => OpenedWindows.LastOrDefault(x => x.DataContext == VM) ?? OwnerWindow;
-
-    #endregion
+    protected Window? FormWindow => VM.FormWindow ?? OwnerWindow;
 
     /// <summary>
     /// Строки 2.3 из параметра: выбранные строки или одна строка.
