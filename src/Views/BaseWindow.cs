@@ -6,7 +6,6 @@ using Avalonia.Layout;
 using Avalonia.Media;
 using Avalonia.Threading;
 using Avalonia.VisualTree;
-using Client_App.Commands.AsyncCommands.Grid;
 using Client_App.ViewModels.Forms;
 using Models;
 using Models.Forms;
@@ -44,7 +43,7 @@ public class BaseWindow<T> : Window where T : BaseFormVM
         vm.FormWindow = this;
 
         const BindingFlags declared = BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly;
-        var names = BaseGridAsyncCommand.NewRow(vm.FormType).GetType().GetProperties(declared)
+        var names = Form.New(vm.FormType)!.GetType().GetProperties(declared)
             .Where(x => x.PropertyType == typeof(BindableValue<string?>)).Select(x => x.Name).Prepend("NumberInOrder").ToArray();
         // Графа с кодом из списка view model окна (OperationCode → OperationCodes) и его шаблон (OperationCodePattern).
         var codes = names.Select(x => vm.GetType().GetProperty(x + "s", declared)?.GetValue(vm) as IEnumerable).ToArray();

@@ -1,4 +1,7 @@
 using Models.Collections;
+using Models.Forms.Form1;
+using Models.Forms.Form2;
+using Models.Forms.Form5;
 using Models.Interfaces;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Linq;
@@ -33,4 +36,16 @@ public abstract class Form : BindableEntity, INumberInOrder
         .Where(x => x.PropertyType == typeof(BindableValue<string?>))
         .Select(x => (BindableValue<string?>)x.GetValue(this)!)
         .ToArray();
+
+    /// <summary>
+    /// Новая строка формы по её номеру; null, если такой формы в программе нет.
+    /// </summary>
+    public static Form? New(string formNum) => formNum switch
+    {
+        "1.7" => new Form17(),
+        "1.8" => new Form18(),
+        "2.3" => new Form23(),
+        "5.7" => new Form57(),
+        _ => null
+    };
 }

@@ -1,9 +1,6 @@
 using ClosedXML.Excel;
 using Models.Collections;
 using Models.Forms;
-using Models.Forms.Form1;
-using Models.Forms.Form2;
-using Models.Forms.Form5;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -37,18 +34,6 @@ public class ExcelExportFormPrintAsyncCommand : ExcelBaseAsyncCommand
     ];
 
     /// <summary>
-    /// Новая строка формы по её номеру; null, если такой формы в программе нет.
-    /// </summary>
-    public static Form? NewRow(string formNum) => formNum switch
-    {
-        "1.7" => new Form17(),
-        "1.8" => new Form18(),
-        "2.3" => new Form23(),
-        "5.7" => new Form57(),
-        _ => null
-    };
-
-    /// <summary>
     /// Запись значений в строку листа, начиная с первого столбца.
     /// </summary>
     public static void WriteLine(IXLWorksheet sheet, int row, IEnumerable<object?> values)
@@ -62,7 +47,7 @@ public class ExcelExportFormPrintAsyncCommand : ExcelBaseAsyncCommand
     /// </summary>
     public static void WriteRows(IXLWorksheet sheet, int row, Report report, IEnumerable<object?> lead, IEnumerable<object?> header)
     {
-        WriteLine(sheet, row, header.Concat(Enumerable.Range(1, NewRow(report.FormNum_DB)!.Columns.Length + 1).Cast<object?>()));
+        WriteLine(sheet, row, header.Concat(Enumerable.Range(1, Form.New(report.FormNum_DB)!.Columns.Length + 1).Cast<object?>()));
         foreach (var form in report.Rows.OrderBy(x => x.Order))
             WriteLine(sheet, ++row, lead.Append(form.NumberInOrder_DB).Concat(form.Columns.Select(x => x.Value)));
     }

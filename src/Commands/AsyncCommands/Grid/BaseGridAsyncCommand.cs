@@ -3,9 +3,6 @@ using Avalonia.Controls;
 using Client_App.ViewModels.Forms;
 using Models.Collections;
 using Models.Forms;
-using Models.Forms.Form1;
-using Models.Forms.Form2;
-using Models.Forms.Form5;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -27,17 +24,6 @@ public abstract class BaseGridAsyncCommand(BaseFormVM formVM) : BaseAsyncCommand
     protected Window? Owner => formVM.FormWindow ?? OwnerWindow;
 
     /// <summary>
-    /// Новая пустая строка формы.
-    /// </summary>
-    public static Form NewRow(string formType) => formType switch
-    {
-        "1.7" => new Form17(),
-        "1.8" => new Form18(),
-        "2.3" => new Form23(),
-        _ => new Form57()
-    };
-
-    /// <summary>
     /// Выделенные строки (параметр команды или выделение таблицы) в порядке таблицы.
     /// </summary>
     protected List<Form> Selected(object? parameter) =>
@@ -48,7 +34,7 @@ public abstract class BaseGridAsyncCommand(BaseFormVM formVM) : BaseAsyncCommand
     /// </summary>
     protected void Insert(int index, int count)
     {
-        for (var i = 0; i < count; i++) Rows.Insert(index + i, NewRow(formVM.FormType));
+        for (var i = 0; i < count; i++) Rows.Insert(index + i, Form.New(formVM.FormType)!);
         Renumber();
     }
 

@@ -2,6 +2,7 @@ using Client_App.Commands.AsyncCommands.ExcelExport;
 using Client_App.ViewModels;
 using ClosedXML.Excel;
 using Models.Collections;
+using Models.Forms;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -21,7 +22,7 @@ public class ImportExcelAsyncCommand(MainWindowVM mainWindowVM) : ImportBaseAsyn
         using var workbook = new XLWorkbook(path);
         foreach (var sheet in workbook.Worksheets)
         {
-            if (ExcelExportFormPrintAsyncCommand.NewRow(sheet.Name) is null)
+            if (Form.New(sheet.Name) is null)
             {
                 skipped.Add($"лист «{sheet.Name}» (нет такой формы)");
                 continue;
@@ -36,7 +37,7 @@ public class ImportExcelAsyncCommand(MainWindowVM mainWindowVM) : ImportBaseAsyn
             }
             for (r += 2; r <= sheet.LastRowUsed()!.RowNumber(); r++)
             {
-                var row = ExcelExportFormPrintAsyncCommand.NewRow(sheet.Name)!;
+                var row = Form.New(sheet.Name)!;
                 row.NumberInOrder_DB = sheet.Cell(r, 1).GetValue<int>();
                 var columns = row.Columns;
                 for (var c = 0; c < columns.Length; c++) columns[c].Value = sheet.Cell(r, c + 2).GetString();
