@@ -1,10 +1,13 @@
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
+using Avalonia.Interactivity;
 using Avalonia.Threading;
 using Avalonia.VisualTree;
 using Client_App.Commands.AsyncCommands.ExcelExport.Snk;
 using Client_App.ViewModels;
+using Client_App.ViewModels.ExcelExport.Snk;
 using Client_App.Views;
+using Client_App.Views.ExcelExport.Snk;
 using ClosedXML.Excel;
 using Models.Collections;
 using Models.Collections.BuhgalterSnk;
@@ -108,5 +111,27 @@ public class CheckInventoriesTests
         var (report, writeoff, shortage, _) = Seed();
         var result = Assert.Single(await Export(report, writeoff, shortage + 1));
         Assert.Contains("не найдена", Assert.Single(result));
+    }
+
+    [AvaloniaFact]
+    public void Ok_KeepsDialogOpen_WhileAFieldHoldsNoWholeNumber()
+    {
+        var owner = new Window();
+        owner.Show();
+        var dialog = new CheckInventoriesWindow { DataContext = new CheckInventoriesVM() };
+        var result = dialog.ShowDialog<bool>(owner);
+        var boxes = dialog.GetVisualDescendants().OfType<TextBox>().ToArray();
+        var ok = dialog.GetVisualDescendants().OfType<Button>().First();
+        foreach (var (box, text) in new[] { (boxes[0], "abc"), (boxes[2], "") })
+        {
+            box.Text = text;
+            ok.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            Dispatcher.UIThread.RunJobs();
+            Assert.False(result.IsCompleted);
+            Assert.True(DataValidationErrors.GetHasErrors(box));
+            box.Text = "2";
+        }
+        ok.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+        Assert.True(result.Result);
     }
 }

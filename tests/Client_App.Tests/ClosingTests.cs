@@ -78,6 +78,7 @@ public class ClosingTests
     public async Task UnchangedCloses_CancelStays_NoClosesUnsaved()
     {
         var (mainVM, window, vm) = OpenReport("01.04.2025", "30.06.2025");
+        vm.Report.ExecutorName.Value = "Иванов";
         window.Close();
         Dispatcher.UIThread.RunJobs();
         Assert.False(window.IsVisible);
@@ -87,6 +88,8 @@ public class ClosingTests
         window = TestEnv.LastOpened<Form_17>();
         vm = (Form_17VM)window.DataContext!;
         vm.Report.Rows[0].Columns[0].Value = "12";
+        vm.Report.Rows.RemoveAt(1);
+        vm.Report.Rows.Add(new Form17 { NumberInOrder_DB = 3 });
         window.Close();
         await TestEnv.Answer("Отмена");
         Assert.True(window.IsVisible);
@@ -94,6 +97,15 @@ public class ClosingTests
         window.Close();
         await TestEnv.Answer("Нет");
         await WaitClosed(window);
-        Assert.Equal("10", SavedReport(vm.Report.Id).Rows.Cast<Form17>().Single(x => x.NumberInOrder_DB == 1).OperationCode_DB);
+
+        // A later save of another report writes none of the declined edits; reopened, the report is as stored.
+        await new Form_17VM(vm.Reports.Report_Collection.First(x => x != vm.Report)).SaveReport();
+        mainVM.Forms1Tab.OpenReport.Execute(null);
+        var reopened = ((Form_17VM)TestEnv.LastOpened<Form_17>().DataContext!).Report;
+        foreach (var report in new[] { SavedReport(vm.Report.Id), reopened })
+        {
+            Assert.Equal([(1, "10"), (2, "11")], report.Rows.Cast<Form17>().OrderBy(x => x.NumberInOrder_DB).Select(x => (x.NumberInOrder_DB, x.OperationCode_DB)));
+            Assert.Null(report.ExecutorName_DB);
+        }
     }
 }

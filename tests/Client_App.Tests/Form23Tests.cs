@@ -151,13 +151,15 @@ public class Form23Tests
     [AvaloniaFact]
     public async Task CtrlY_ShowsCategoriesOfSelectedRows_AndNamesRowsWithout()
     {
-        var (window, vm) = Open(Row(1, "ПХ-1", "А", "12000000000", "1,5", "2"), Row(2, "ПХ-1", "А", "12000000001", "0.5", "1"),
-            Row(3, "ПХ-1", "А", "14000000000"), Row(4, "ПХ-1", "А", "19000000000"), Row(5, "ПХ-1", "А", "123"));
-        Select(vm, 0, 1, 2, 3, 4);
+        var (window, vm) = Open(Row(1, "ПХ-1", "А", "11000000000", "1,5", "2"), Row(2, "ПХ-1", "А", "11000000001", "0.5", "1"),
+            Row(3, "ПХ-1", "А", "10000000000"), Row(4, "ПХ-1", "А", "19000000000"), Row(5, "ПХ-1", "А", "123"), Row(6, "ПХ-1", "А", "13000000000"));
+        Select(vm, 0, 1, 2, 3, 4, 5);
         Press(window, Key.Y);
         var text = await TestEnv.ReadAndClose();
         Assert.Contains("НАО (низкоактивные): строк 2, объём 2 куб. м, масса 3 т", text);
-        Assert.Contains("ВАО (высокоактивные): строк 1, объём 1 куб. м, масса 2 т", text);
+        Assert.Contains("ОНАО (очень низкоактивные): строк 1, объём 1 куб. м, масса 2 т", text);
+        Assert.Contains("ВАО (высокоактивные): строк 1", text);
+        Assert.True(text.IndexOf("ОНАО") < text.IndexOf("НАО (низко"));
         Assert.Contains("Строка № 4: код РАО «19000000000» не даёт категории", text);
         Assert.Contains("Строка № 5: код РАО «123» не даёт категории", text);
     }

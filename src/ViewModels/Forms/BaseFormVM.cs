@@ -1,10 +1,12 @@
 using Avalonia.Controls;
 using Client_App.Commands.AsyncCommands.Grid;
+using Microsoft.EntityFrameworkCore;
 using Models.Collections;
 using Models.DBRealization;
 using Models.Forms;
 using ReactiveUI;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 
@@ -124,5 +126,33 @@ public abstract class BaseFormVM : ReactiveObject
         }
         await StaticConfiguration.DBModel.SaveChangesAsync();
         Report.MarkedAllDataAsUnchanged();
+    }
+
+    /// <summary>
+    /// Отказ от несохранённых правок при закрытии окна: отчёт и его строки в программе возвращаются
+    /// к сохранённым в базе (добавленные строки убираются, удалённые возвращаются), и следующее
+    /// сохранение их не запишет. Новый, ни разу не сохранённый отчёт в организацию не входит и просто отбрасывается.
+    /// </summary>
+    public async Task DiscardChanges()
+    {
+        var db = StaticConfiguration.DBModel;
+        if (db.Entry(Report).State == EntityState.Detached) return;
+        db.ChangeTracker.DetectChanges();
+        foreach (var entry in db.ChangeTracker.Entries()
+                     .Where(x => x.Entity == Report || x.Entity is Form row && (row.Report == Report || row.ReportId == Report.Id)).ToList())
+        {
+            if (entry.State == EntityState.Added)
+            {
+                Report.Rows.Remove((Form)entry.Entity);
+                entry.State = EntityState.Detached;
+                continue;
+            }
+            entry.CurrentValues.SetValues(entry.OriginalValues);
+            entry.State = EntityState.Unchanged;
+            if (entry.Entity is Form form && !Report.Rows.Contains(form)) Report.Rows.Add(form);
+        }
+        await Report.SortAsync();
+        Report.MarkedAllDataAsUnchanged();
+        ReportWindow?.RefreshTabs();
     }
 }

@@ -434,6 +434,7 @@ namespace Client_App.Views.Forms.Forms1
                 }
             }
 
+            await vm.DiscardChanges();
             _isCloseConfirmed = true;
             Close();
         }

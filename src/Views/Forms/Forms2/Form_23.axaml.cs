@@ -302,6 +302,7 @@ namespace Client_App.Views.Forms.Forms2
                     }
                 }
 
+                await vm.DiscardChanges();
                 _isCloseConfirmed = true;
                 Close();
             }

@@ -379,6 +379,7 @@ public partial class Form_57 : BaseWindow<Form_57VM>
             }
         }
 
+        await vm.DiscardChanges();
         _isCloseConfirmed = true;
         Close();
     }

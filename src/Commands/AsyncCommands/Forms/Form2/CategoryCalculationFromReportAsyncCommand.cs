@@ -17,10 +17,10 @@ public class CategoryCalculationFromReportAsyncCommand(Form_23VM formVM) : Form2
     public static string? Category(string? codeRAO) => codeRAO?.Trim() is { Length: 11 } code
         ? code[1] switch
         {
-            '1' => "ОНАО (очень низкоактивные)",
-            '2' => "НАО (низкоактивные)",
-            '3' => "САО (среднеактивные)",
-            '4' => "ВАО (высокоактивные)",
+            '0' => "ОНАО (очень низкоактивные)",
+            '1' => "НАО (низкоактивные)",
+            '2' => "САО (среднеактивные)",
+            '3' => "ВАО (высокоактивные)",
             _ => null
         }
         : null;
