@@ -14,6 +14,8 @@ public abstract class BindableEntity : INotifyPropertyChanged
 {
     private readonly Dictionary<string, object> _wrappers = new();
 
+    private Action? _notifyWrappers;
+
     /// <summary>
     /// Added for a new entity; Unchanged once loaded or saved; Modified after an edit.
     /// </summary>
@@ -26,15 +28,22 @@ public abstract class BindableEntity : INotifyPropertyChanged
     {
         if (!_wrappers.TryGetValue(name, out var wrapper))
         {
-            wrapper = _wrappers[name] = new BindableValue<T>(get, value =>
+            var created = new BindableValue<T>(get, value =>
             {
                 set(value);
                 if (State == EntityState.Unchanged) State = EntityState.Modified;
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
             });
+            _notifyWrappers += () => created.OnPropertyChanged();
+            wrapper = _wrappers[name] = created;
         }
         return (BindableValue<T>)wrapper;
     }
+
+    /// <summary>
+    /// Сообщает привязкам всех обёрток, что поля модели изменились в обход них.
+    /// </summary>
+    public void NotifyWrappers() => _notifyWrappers?.Invoke();
 
     /// <summary>
     /// Обёртка текстового поля, пустой ввод сохраняется как null.

@@ -1,6 +1,7 @@
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.Threading;
+using Avalonia.VisualTree;
 using Client_App.ViewModels;
 using Client_App.ViewModels.Forms.Forms1;
 using Client_App.Views;
@@ -79,10 +80,15 @@ public class ClosingTests
     {
         var (mainVM, window, vm) = OpenReport("01.04.2025", "30.06.2025");
         vm.Report.ExecutorName.Value = "Иванов";
+        vm.Report.EndPeriod.Value = "31.05.2025";
         window.Close();
         Dispatcher.UIThread.RunJobs();
         Assert.False(window.IsVisible);
         Assert.Null(TestEnv.OpenDialog());
+        // The report's line in «Формы 1» shows the stored end of the period at once.
+        var shown = TestEnv.LastOpened<MainWindow>().GetVisualDescendants().OfType<TextBlock>().Select(x => x.Text).ToList();
+        Assert.Contains("30.06.2025", shown);
+        Assert.DoesNotContain("31.05.2025", shown);
 
         mainVM.Forms1Tab.OpenReport.Execute(null);
         window = TestEnv.LastOpened<Form_17>();

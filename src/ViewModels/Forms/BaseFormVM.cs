@@ -1,6 +1,7 @@
 using Avalonia.Controls;
 using Client_App.Commands.AsyncCommands.Grid;
 using Microsoft.EntityFrameworkCore;
+using Models;
 using Models.Collections;
 using Models.DBRealization;
 using Models.Forms;
@@ -149,6 +150,7 @@ public abstract class BaseFormVM : ReactiveObject
             }
             entry.CurrentValues.SetValues(entry.OriginalValues);
             entry.State = EntityState.Unchanged;
+            ((BindableEntity)entry.Entity).NotifyWrappers();
             if (entry.Entity is Form form && !Report.Rows.Contains(form)) Report.Rows.Add(form);
         }
         await Report.SortAsync();
