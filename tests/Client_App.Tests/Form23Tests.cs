@@ -72,6 +72,30 @@ public class Form23Tests
         Dispatcher.UIThread.RunJobs();
     }
 
+    /// <summary>
+    /// A C typed alone does not turn a later Ctrl+T into a copy; Ctrl let go off the grid does not
+    /// make a plain T over it add a row.
+    /// </summary>
+    [AvaloniaFact]
+    public void KeysLetGo_CountNoMore()
+    {
+        var (window, vm) = Open(Row(1, "ПХ-1", "А"));
+        var grid = window.FindControl<DataGrid>("dataGrid")!;
+        grid.Focus();
+        window.KeyPress(Key.C, RawInputModifiers.None, PhysicalKey.C, "c");
+        window.KeyRelease(Key.C, RawInputModifiers.None, PhysicalKey.C, "c");
+        Press(window, Key.T);
+        Assert.Equal(2, vm.Report.Rows.Count);
+
+        window.MouseMove(new Point(1, 1));
+        window.KeyRelease(Key.LeftCtrl, RawInputModifiers.None, PhysicalKey.ControlLeft, null);
+        window.MouseMove(grid.TranslatePoint(new Point(grid.Bounds.Width / 2, grid.Bounds.Height / 2), window)!.Value);
+        window.KeyPress(Key.T, RawInputModifiers.None, PhysicalKey.T, "t");
+        window.KeyRelease(Key.T, RawInputModifiers.None, PhysicalKey.T, "t");
+        Dispatcher.UIThread.RunJobs();
+        Assert.Equal(2, vm.Report.Rows.Count);
+    }
+
     [AvaloniaFact]
     public async Task CtrlK_CopiesPassportName_OrNamesTheEmptyField()
     {

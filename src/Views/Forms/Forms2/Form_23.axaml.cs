@@ -107,7 +107,8 @@ namespace Client_App.Views.Forms.Forms2
             var selectedRows = vm.SelectedForms;
 
             // Shortcuts work only while Ctrl is held and the pointer is over the grid. The Ctrl
-            // flag is cleared when Ctrl itself is released or a copy, paste or select-all runs.
+            // flag is cleared when Ctrl itself is released (anywhere) or a copy, paste or
+            // select-all runs; a letter's flag, also when that letter is released.
             if (dataGrid.IsPointerOver && _isCtrlPressed)
             {
                 // Copy, paste and select-all are skipped while a cell is being edited, so that
@@ -235,6 +236,11 @@ namespace Client_App.Views.Forms.Forms2
                         break;
                 }
             }
+
+            if (e.Key is Key.LeftCtrl or Key.RightCtrl) _isCtrlPressed = false;
+            if (e.Key == Key.C) _cKeyPressed = false;
+            if (e.Key == Key.V) _vKeyPressed = false;
+            if (e.Key == Key.A) _aKeyPressed = false;
         }
 
         /// <summary>

@@ -171,7 +171,7 @@ namespace Client_App.Commands.AsyncCommands.ExcelExport.Snk
             =>
                 obj.ProductType.GetHashCode() +
                 obj.Provider.Inn.GetHashCode() +
-                (obj.HelperString is null ? new HashSet<int>().GetHashCode() : obj.HelperString.GetHashCode());
+                (obj.HelperString is null ? 0 : obj.HelperString.GetHashCode());
         }
         /// <summary>
         /// Also matches on Gost and the provider's Land, Lpunkt and Nul, so the same type from one
